@@ -1,6 +1,7 @@
 // Host example: does xSA.exe's part for the FDD LTE-Advanced application and no more. Instrument facts come from
 // the command line (name=value); lines from standard input are SCPI, or front-panel actions:
-//   KEY <Freq|Mode Setup>   MEAS <name>   PARAM <name>[=<value>] (path parts split by /)   DIALOG <OK|Cancel>
+//   KEY <Freq|Mode Setup>   MEAS <name>   PARAM [<measurement>/]<name>[=<value>] (nested names and array indexes
+//   split by /)   DIALOG <OK|Cancel> (answers the dialog that a command waits in)
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -49,50 +50,52 @@ static class Program
         var lines = new ConcurrentQueue<string>();
         bool ended = false, busy = false;
         new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Enqueue(l); ended = true; }) { IsBackground = true }.Start();
-        var timer = new System.Windows.Forms.Timer { Interval = 20 };
-        timer.Tick += (s, e) =>
+        // A second timer answers a dialog while a command waits in it (a timer does not tick inside its own handler).
+        foreach (bool answers in new[] { false, true })
         {
-            if (!lines.TryPeek(out string line))
+            var timer = new System.Windows.Forms.Timer { Interval = 20 };
+            timer.Tick += (s, e) =>
             {
-                if (ended && !busy) form.Close();
-                return;
-            }
-            bool answer = line.StartsWith("DIALOG ", StringComparison.OrdinalIgnoreCase);
-            if (busy != answer) return;
-            lines.TryDequeue(out line);
-            Console.WriteLine("> " + line);
-            if (answer)
-            {
-                Form dialog = Application.OpenForms.Cast<Form>().First(f => f != form);
-                Console.WriteLine("Dialog '" + dialog.Text + "' answered " + line.Substring(7).Trim());
-                dialog.DialogResult = (DialogResult)Enum.Parse(typeof(DialogResult), line.Substring(7).Trim(), true);
-                return;
-            }
-            busy = true;
-            try
-            {
-                Execute(app, view, tree, line.Trim());
-            }
-            catch (Exception ex)
-            {
-                Console.WriteLine("ERR " + ex.Message);
-            }
-            busy = false;
-        };
+                if (!lines.TryPeek(out string line))
+                {
+                    if (ended && !busy) form.Close();
+                    return;
+                }
+                if (busy != answers || (answers && !line.StartsWith("DIALOG ", StringComparison.OrdinalIgnoreCase))) return;
+                lines.TryDequeue(out line);
+                Console.WriteLine("> " + line);
+                busy = true;
+                try
+                {
+                    Execute(app, view, tree, form, line.Trim());
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine("ERR " + ex.Message);
+                }
+                busy = answers;
+            };
+            timer.Start();
+        }
         form.FormClosed += (s, e) =>
         {
             app.Stop();
             app.Dispose();
             Console.WriteLine("Closed");
         };
-        timer.Start();
         Application.Run(form);
     }
 
-    static void Execute(FddLteAdvApplication app, FddLteAdvApplicationView view, ScpiTree tree, string line)
+    static void Execute(FddLteAdvApplication app, FddLteAdvApplicationView view, ScpiTree tree, Form form, string line)
     {
         string word = line.Split(' ')[0].ToUpperInvariant(), rest = line.Substring(word.Length).Trim();
         if (word == "KEY") view.PressHardkey(rest);
+        else if (word == "DIALOG")
+        {
+            Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form) ?? throw new InvalidOperationException("No dialog open");
+            Console.WriteLine("Dialog '" + dialog.Text + "' answered " + rest);
+            dialog.DialogResult = (DialogResult)Enum.Parse(typeof(DialogResult), rest, true);
+        }
         else if (word == "MEAS")
         {
             app.SelectMeasurement(rest);
@@ -103,7 +106,8 @@ static class Program
             string[] parts = rest.Split(new[] { '=' }, 2);
             object entry = app.DataDictionary;
             foreach (string name in parts[0].Split('/'))
-                entry = entry is Agilent.SA.Data.IDataDictionary d ? d[name] : ((IParameterArray)entry).Element(int.Parse(name));
+                entry = entry is Agilent.SA.Data.IDataDictionary d ? d[name] ?? (d == app.DataDictionary ? app.GetMeasurement(name)?.DataDictionary : null)
+                    : ((IParameterArray)entry).Element(int.Parse(name));
             var parameter = entry as IParameter ?? throw new ArgumentException("No parameter named " + parts[0]);
             if (parts.Length > 1) parameter.Text = parts[1];
             string off = parameter is IEnumParameter e
