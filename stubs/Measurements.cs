@@ -46,13 +46,12 @@ namespace Agilent.SA.Measurements
 
         public string Name { get; }
         public IDataDictionary DataDictionary { get; }
-        public string MacFactoryName { get; private set; }
 
         public void Pause() => HostLog.Write(Name + " paused");
         public void Resume() => HostLog.Write(Name + " resumed");
         public void RecallingState(Hashtable state) => ((ISaveRecallable)DataDictionary).SetDataCollection(state);
         public Hashtable SavingState() => ((ISaveRecallable)DataDictionary).GetDataCollection();
-        public void ConstructRelationWithMac(string macFactoryName) => MacFactoryName = macFactoryName;
+        public void ConstructRelationWithMac(string macFactoryName) { }
         public void SetupHandler(bool sweepAllowFft, bool useHandler, int index, bool flag, OnOffAuto fftMode) { }
 
         public static bool IsWpfPresentation() => false;
@@ -112,9 +111,7 @@ namespace Agilent.SA.Measurements.LteAdvEvm
 
         public FormatParameterSetSerializer(IMeasurement measurement) { _measurement = measurement; }
 
-        public bool Configured { get; private set; }
-
-        public void SetConfiguration() => Configured = true;
+        public void SetConfiguration() { }
 
         public void RecallComponentCarriersSetupFile(int numOfCompCarriers, int carrier, string fileName, bool isCevm)
         {

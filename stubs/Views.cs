@@ -28,9 +28,8 @@ namespace Agilent.SA.Application.Controls
 
     public class SoftPanelActivationInfo
     {
-        public SoftPanelActivationInfo(Type panelType, object[] arguments = null) { PanelType = panelType; Arguments = arguments; }
+        public SoftPanelActivationInfo(Type panelType, object[] arguments = null) { PanelType = panelType; }
         public Type PanelType { get; }
-        public object[] Arguments { get; }
     }
 
     public class AppPanelProvider
