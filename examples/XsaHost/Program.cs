@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -33,8 +34,8 @@ static class Program
         platform["LOCanSweep"] = bool.Parse(Fact("locansweep", "true"));
         platform["ArbitrarySampleRate"] = bool.Parse(Fact("arbrate", "false"));
         platform[VsaMeasurementSuper.PDB_SINGLE_ATTENUATOR] = bool.Parse(Fact("singleatten", "false"));
-        platform[VsaMeasurementSuper.PDB_FREQ_MIN] = double.Parse(Fact("freqmin", "2"));
-        platform[VsaMeasurementSuper.PDB_FREQ_MAX] = double.Parse(Fact("freqmax", "26.5e9"));
+        platform[VsaMeasurementSuper.PDB_FREQ_MIN] = double.Parse(Fact("freqmin", "2"), CultureInfo.InvariantCulture);
+        platform[VsaMeasurementSuper.PDB_FREQ_MAX] = double.Parse(Fact("freqmax", "26.5e9"), CultureInfo.InvariantCulture);
 
         var app = new FddLteAdvApplication();
         app.Initialize(new ApplicationInfo(), Fact("meas", null));

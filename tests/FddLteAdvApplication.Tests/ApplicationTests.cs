@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -67,6 +68,24 @@ namespace Agilent.SA.FddLteAdv.Tests
             Assert.Equal(-(8.4e9 - 2), offset.MinValue);
             offset.Value = 9e9;
             Assert.Equal(8.4e9 - 2, offset.Value);
+        }
+
+        [Fact]
+        public void HostExampleReadsItsDefaultsUnderACommaCulture()
+        {
+            var start = new ProcessStartInfo("mono", "XsaHost.exe")
+            {
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true
+            };
+            start.EnvironmentVariables["LC_ALL"] = "de_DE.UTF-8";
+            using (Process host = Process.Start(start))
+            {
+                host.StandardInput.WriteLine("PARAM Cen Freq Offset=1e12");
+                host.StandardInput.Close();
+                string output = host.StandardOutput.ReadToEnd();
+                host.WaitForExit();
+                Assert.Contains("Cen Freq Offset = " + (26.5e9 - 2) + Environment.NewLine, output);
+            }
         }
 
         [Theory]
