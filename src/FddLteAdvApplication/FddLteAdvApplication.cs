@@ -129,7 +129,7 @@ namespace Agilent.SA.FddLteAdv
             string hostAddress = appSettings["macFactoryHost"];
             string modeName = appSettings["macFactoryMode"];
             string appVersion = appSettings["ApplicationVersion"];
-            string macFactorName = "FddLteAdv." + appVersion;
+            string macFactoryName = "FddLteAdv." + appVersion;
 
             _msgService = InstrumentServiceProvider.GetService<IMessageService>();
 
@@ -156,22 +156,22 @@ namespace Agilent.SA.FddLteAdv
 
             //Instantiate Measurements
             m_chpMeasurement = new LteAdvChp(this, CreateMeasConfig(), MeasMode.FddLteAdv);
-            m_chpMeasurement.ConstructRelationWithMac(macFactorName);
+            m_chpMeasurement.ConstructRelationWithMac(macFactoryName);
             m_chpMeasurement.SetupHandler(SweepAllowFft, true, 0, false, OnOffAuto.Auto);
             AddMeasurement(m_chpMeasurement);
 
             m_obwMeasurement = new LteAdvObw(this, CreateMeasConfig(), MeasMode.FddLteAdv);
-            m_obwMeasurement.ConstructRelationWithMac(macFactorName);
+            m_obwMeasurement.ConstructRelationWithMac(macFactoryName);
             m_obwMeasurement.SetupHandler(SweepAllowFft, true, 0, false, OnOffAuto.Auto);
             AddMeasurement(m_obwMeasurement);
 
             m_acprMeasurement = new FddLteAdvAcpr(this, CreateMeasConfig(), MeasMode.FddLteAdv);
-            m_acprMeasurement.ConstructRelationWithMac(macFactorName);
+            m_acprMeasurement.ConstructRelationWithMac(macFactoryName);
             m_acprMeasurement.SetupHandler(SweepAllowFft, true, 0, false, OnOffAuto.Auto);
             AddMeasurement(m_acprMeasurement);
 
             m_semMeasurement = new LteAdvSem(this, CreateMeasConfig(), MeasMode.FddLteAdv);
-            m_semMeasurement.ConstructRelationWithMac(macFactorName);
+            m_semMeasurement.ConstructRelationWithMac(macFactoryName);
             m_semMeasurement.SetupHandler(SweepAllowFft, true, 0, false, OnOffAuto.Auto);
             AddMeasurement(m_semMeasurement);
 
@@ -180,21 +180,21 @@ namespace Agilent.SA.FddLteAdv
             if (!ProductNames.ProductFamilyHasAttribute(LicenseUtil.InstrumentProductFamily, XFamilyMarket.OnePort))
             {
                 m_spuriousEmissionMeasurement = new LteAdvSpur(this, CreateMeasConfig(), MeasMode.FddLteAdv);
-                m_spuriousEmissionMeasurement.ConstructRelationWithMac(macFactorName);
+                m_spuriousEmissionMeasurement.ConstructRelationWithMac(macFactoryName);
                 m_spuriousEmissionMeasurement.SetupHandler(SweepAllowFft, true, 0, false, OnOffAuto.Auto);
                 AddMeasurement(m_spuriousEmissionMeasurement);
             }
 
             m_pvtMeasurement = new FddLteAdvPvTMeasurement(this, CreateMeasConfig());
-            m_pvtMeasurement.ConstructRelationWithMac(macFactorName);
+            m_pvtMeasurement.ConstructRelationWithMac(macFactoryName);
             AddMeasurement(m_pvtMeasurement);
 
             m_evmMeasurement = new LteAdvEvmMeasurementFdd(NameStringApp.ModulationAnalysis, this, CreateIqMeasConfig());
-            m_evmMeasurement.ConstructRelationWithMac(macFactorName);
+            m_evmMeasurement.ConstructRelationWithMac(macFactoryName);
             AddMeasurement(m_evmMeasurement);
 
             m_cevmMeasurement = new LteAdvCevmMeasurementFdd(this, CreateIqMeasConfig());
-            m_cevmMeasurement.ConstructRelationWithMac(macFactorName);
+            m_cevmMeasurement.ConstructRelationWithMac(macFactoryName);
             AddMeasurement(m_cevmMeasurement);
 
             bool isVsaRadio, isInternalVsaUseOnly;
@@ -202,15 +202,15 @@ namespace Agilent.SA.FddLteAdv
             if ((LicenseUtil.InstrumentProductFamily != ProductFamilyEnum.TwoPort) && (LicenseUtil.InstrumentProductFamily != ProductFamilyEnum.Vxt89621))
             {
                 m_ccdfMeasurement = new LteAdvCcdf(this, CreateCcdfMeasConfig(), MeasMode.FddLteAdv);
-                m_ccdfMeasurement.ConstructRelationWithMac(macFactorName);
+                m_ccdfMeasurement.ConstructRelationWithMac(macFactoryName);
                 AddMeasurement(m_ccdfMeasurement);
 
                 m_monSpecMeasurement = new LteAdvMonitorSpectrum(this, CreateMeasConfig());
-                m_monSpecMeasurement.ConstructRelationWithMac(macFactorName);
+                m_monSpecMeasurement.ConstructRelationWithMac(macFactoryName);
                 AddMeasurement(m_monSpecMeasurement);
 
                 m_waveformMeasurement = new LteAdvWaveform(this, CreateWaveformMeasConfig());
-                m_waveformMeasurement.ConstructRelationWithMac(macFactorName);
+                m_waveformMeasurement.ConstructRelationWithMac(macFactoryName);
                 AddMeasurement(m_waveformMeasurement);
             }
             else if (isVsaRadio && (!isInternalVsaUseOnly))
@@ -218,7 +218,7 @@ namespace Agilent.SA.FddLteAdv
                 if ((LicenseUtil.InstrumentProductFamily == ProductFamilyEnum.TwoPort) || (LicenseUtil.InstrumentProductFamily == ProductFamilyEnum.Vxt89621))
                 {
                     m_ccdfMeasurement = new LteAdvCcdf(this, CreateCcdfMeasConfig(), MeasMode.FddLteAdv);
-                    m_ccdfMeasurement.ConstructRelationWithMac(macFactorName);
+                    m_ccdfMeasurement.ConstructRelationWithMac(macFactoryName);
                     AddMeasurement(m_ccdfMeasurement);
                 }
             }
@@ -586,18 +586,18 @@ namespace Agilent.SA.FddLteAdv
             var modeDemodLTEBW = this.DataDictionary.SafeGet<IEnumParameterArray>("ModeDemodLTEBW");
             for (int i = 0; i < LteAdvEntireCarrierInfo.MaxComponentCarrierNumber; i++)
             {
-                var sa = new DataDictionary(LteAdvNameStrings.LteAdvPowerMeasParamSet[i])
+                var powerParameterSet = new DataDictionary(LteAdvNameStrings.LteAdvPowerMeasParamSet[i])
                 {
                     Parent = this.DataDictionary,
                 };
 
                 powerParamFactory = new LteAdvChannelInfoParameterFactory($"[:SENSe]:CCARrier<0,{carrierNumber1}>", chanParamArgs);
-                DataCollector.Collect(powerParamFactory, sa, false, ScpiExtender);
+                DataCollector.Collect(powerParamFactory, powerParameterSet, false, ScpiExtender);
 
                 var p = modeDemodLTEBW[i];
-                sa.Add("DemodLTEBW", p);
+                powerParameterSet.Add("DemodLTEBW", p);
 
-                this.DataDictionary.Add(sa.Name, sa);
+                this.DataDictionary.Add(powerParameterSet.Name, powerParameterSet);
             }
 
             m_powerParameterSetScpi = new LteAdvPowerParameterSetScpi(this.DataDictionary, samMgr);
@@ -928,8 +928,8 @@ namespace Agilent.SA.FddLteAdv
             SBLockNode.AddChild(sbCenterFreqNode);
 
             // Gap
-            double sbGapDafault = DataDictionary.SafeGet<IFrequencyParameter>(NameStringApp.SubBlockGap).DefaultValue;
-            FrequencyDataElement sbGap = new FrequencyDataElement(sbGapDafault, freq_param_accuracy, (NumericConstraint)(-1e10), (NumericConstraint)1e10);
+            double sbGapDefault = DataDictionary.SafeGet<IFrequencyParameter>(NameStringApp.SubBlockGap).DefaultValue;
+            FrequencyDataElement sbGap = new FrequencyDataElement(sbGapDefault, freq_param_accuracy, (NumericConstraint)(-1e10), (NumericConstraint)1e10);
             var sbGapAction = new QueryUIAction(new Func<int, double>((int index) => { return DataDictionary.SafeGet<IFrequencyParameter>(NameStringApp.SubBlockGap).Value; }), sbGap, sublockNumSuffix);
             var sbGapParam = new ScpiNumericParameter<double>(sbGap);
             ScpiQuery sbGapQuery = new ScpiQuery(null, sbGapAction, sbGapParam);
@@ -991,10 +991,10 @@ namespace Agilent.SA.FddLteAdv
                                 IMeasurement measurement = meas_pair.Value;
                                 if ((measurement.Name == NameStringApp.ModulationAnalysis) || (measurement.Name == NameStringApp.Cevm))
                                 {
-                                    var mechHash = appHash[measurement.Name] as Hashtable;
+                                    var measurementHash = appHash[measurement.Name] as Hashtable;
                                     for (int i = start; i < LteAdvEntireCarrierInfo.MaxComponentCarrierNumber; i++)
                                     {
-                                        mechHash.Remove(Measurements.LteAdvEvm.LteAdvEvmNameStrings.LteAdvParamSet[i]);
+                                        measurementHash.Remove(Measurements.LteAdvEvm.LteAdvEvmNameStrings.LteAdvParamSet[i]);
                                     }
                                 }
                             }
