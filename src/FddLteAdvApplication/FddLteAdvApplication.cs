@@ -579,7 +579,6 @@ namespace Agilent.SA.FddLteAdv
 
         private void InitializePowerMeasurementParameters()
         {
-            string carrierNumber1 = 4.ToString();
             LteAdvChannelInfoParameterFactory powerParamFactory = null;
             LteAdvChannelInfoParameterAgrs chanParamArgs = CreateChannelParameterArgs();
             LteAdvSAMManager samMgr = new LteAdvSAMManager(this.DataDictionary);
@@ -591,11 +590,10 @@ namespace Agilent.SA.FddLteAdv
                     Parent = this.DataDictionary,
                 };
 
-                powerParamFactory = new LteAdvChannelInfoParameterFactory($"[:SENSe]:CCARrier<0,{carrierNumber1}>", chanParamArgs);
+                powerParamFactory = new LteAdvChannelInfoParameterFactory("[:SENSe]:CCARrier<0,4>", chanParamArgs);
                 DataCollector.Collect(powerParamFactory, powerParameterSet, false, ScpiExtender);
 
-                var p = modeDemodLTEBW[i];
-                powerParameterSet.Add("DemodLTEBW", p);
+                powerParameterSet.Add("DemodLTEBW", modeDemodLTEBW[i]);
 
                 this.DataDictionary.Add(powerParameterSet.Name, powerParameterSet);
             }
@@ -608,9 +606,8 @@ namespace Agilent.SA.FddLteAdv
             var chpIntegBw = powerParameterSetCarrier1.SafeGet<IFrequencyParameter>("CHP Integration BW");
             var semIntegBw = powerParameterSetCarrier1.SafeGet<IFrequencyParameterArray>("SEM Integration BW");
 
-            int index = 2;
-            _scpiExtender.SetArrayScpiCommand(semIntegBw, $"[:SENSe]:SEMask:BANDwidth<{index}>:INTegration", false);
-            _scpiExtender.SetArrayScpiAlias(semIntegBw, $"[:SENSe]:SEMask:BWIDth<{index}>:INTegration", true, true, false);
+            _scpiExtender.SetArrayScpiCommand(semIntegBw, "[:SENSe]:SEMask:BANDwidth<2>:INTegration", false);
+            _scpiExtender.SetArrayScpiAlias(semIntegBw, "[:SENSe]:SEMask:BWIDth<2>:INTegration", true, true, false);
 
             _scpiExtender.SetScpiCommand(chpIntegBw, "[:SENSe]:CHPower:BANDwidth:INTegration");
             _scpiExtender.SetScpiAlias(chpIntegBw, "[:SENSe]:CHPower:BWIDth:INTegration", true, true);
@@ -683,8 +680,7 @@ namespace Agilent.SA.FddLteAdv
 
         protected override void DoStart()
         {
-            var ext = DataDictionary.SafeGet<IRelativeAmplitudeParameter>(NameStringPowerRf.ExtGainPreampDb);
-            ext.Enabled = false;
+            DataDictionary.SafeGet<IRelativeAmplitudeParameter>(NameStringPowerRf.ExtGainPreampDb).Enabled = false;
             DataDictionary.SafeGet<IRelativeAmplitudeParameter>(NameStringPowerRf.ExtGainMsDb).Enabled = true;
             DataDictionary.SafeGet<IRelativeAmplitudeParameter>(NameStringPowerRf.ExtGainBtsDb).Enabled = true;
             DataDictionary.SafeGet<IRelativeAmplitudeParameter>(NameStringPowerRf.ExtGainMsLossDb).Enabled = true;
