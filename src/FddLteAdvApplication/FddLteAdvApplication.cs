@@ -665,8 +665,8 @@ namespace Agilent.SA.FddLteAdv
 
         private void InitializeSerializers()
         {
-            this.DataSerializers.Add(DataContainerType.FddLteAdvCevmFormatParameterSet, ((LteAdvCevmMeasurement)CevmMeasurement).FormatParameterSetSerializer);
-            this.DataSerializers.Add(DataContainerType.FddLteAdvModulationAnalysisFormatParameterSet, ((LteAdvEvmMeasurement)EvmMeasurement).FormatParameterSetSerializer);
+            this.DataSerializers.Add(DataContainerType.FddLteAdvCevmFormatParameterSet, CevmMeasurement.FormatParameterSetSerializer);
+            this.DataSerializers.Add(DataContainerType.FddLteAdvModulationAnalysisFormatParameterSet, EvmMeasurement.FormatParameterSetSerializer);
         }
 
         // If their OS/source is configured to run a Command Line Application as the default,
@@ -857,14 +857,14 @@ namespace Agilent.SA.FddLteAdv
             var saveRecallService = InstrumentServiceProvider.GetService<ISaveRecallService>();
             if ((saveRecallService != null) && (m_cevmMeasurement != null))
             {
-                ((LteAdvCevmMeasurement)m_cevmMeasurement).FormatParameterSetSerializer.SetConfiguration();
-                ((LteAdvEvmMeasurement)m_evmMeasurement).FormatParameterSetSerializer.SetConfiguration();
+                m_cevmMeasurement.FormatParameterSetSerializer.SetConfiguration();
+                m_evmMeasurement.FormatParameterSetSerializer.SetConfiguration();
 
                 var evm_setup_directory = Path.Combine(SaveRecallHelper.GetDataDefaultDirectory(this.ScpiName), "evmsetup");
                 fileName = CombineWithinDirectory(evm_setup_directory, fileName);
                 int numOfCompCarriers = DataDictionary.SafeGet<IIntParameter>(NameStringMultiCarrier.NumComponentCarriers).Value;
-                ((LteAdvCevmMeasurement)m_cevmMeasurement).FormatParameterSetSerializer.RecallComponentCarriersSetupFile(numOfCompCarriers, (int)ccSetupParamsIndex, fileName, true);
-                ((LteAdvEvmMeasurement)m_evmMeasurement).FormatParameterSetSerializer.RecallComponentCarriersSetupFile(numOfCompCarriers, (int)ccSetupParamsIndex, fileName, false);
+                m_cevmMeasurement.FormatParameterSetSerializer.RecallComponentCarriersSetupFile(numOfCompCarriers, (int)ccSetupParamsIndex, fileName, true);
+                m_evmMeasurement.FormatParameterSetSerializer.RecallComponentCarriersSetupFile(numOfCompCarriers, (int)ccSetupParamsIndex, fileName, false);
             }
 
             if (IsSelected)
