@@ -979,7 +979,7 @@ namespace Agilent.SA.FddLteAdv
                     if (appHash.Contains(NameStringMultiCarrier.NumComponentCarriers))
                     {
                         numOfComponentCarriers = (int)appHash[NameStringMultiCarrier.NumComponentCarriers];
-                        if (numOfComponentCarriers < 5)
+                        if (numOfComponentCarriers < LteAdvEntireCarrierInfo.MaxComponentCarrierNumber)
                         {
                             int start = numOfComponentCarriers;
                             foreach (KeyValuePair<string, IMeasurement> meas_pair in this._measurementContainer)
