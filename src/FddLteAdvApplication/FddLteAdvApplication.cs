@@ -147,7 +147,7 @@ namespace Agilent.SA.FddLteAdv
 
             InitializeParametersBasedOnLicenses();
 
-            // Hide cevm result parameters for UL coded berfer and UL uncoded BER when aren't installed (was previously done in the plugin)
+            // Hide cevm result parameters for UL coded BER and UL uncoded BER when aren't installed (was previously done in the plugin)
             DataDictionary.SafeGet<IBooleanParameter>(NameStringApp.CevmUlUncodedBerEnable).Value = LteAdvUtils.CheckEnhancedLicense(FddLteAdvType.BerMeasurement);
             DataDictionary.SafeGet<IBooleanParameter>(NameStringApp.CevmUlCodedBerEnable).Value = LteAdvUtils.CheckEnhancedLicense(FddLteAdvType.CodBerMeasurement);
 
@@ -367,7 +367,7 @@ namespace Agilent.SA.FddLteAdv
         }
 
         /// <summary>
-        /// Get Platfrom Database for retrieving absolute amplitude min/max and HW instr options.
+        /// Get Platform Database for retrieving absolute amplitude min/max and HW instr options.
         /// </summary>
         private void GetPlatformInformation()
         {
